@@ -10,17 +10,23 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 
 CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-Scene.Build();
-string line;
-while (!Application.quitting && (line = Console.ReadLine()) != null)
-{
-    Scene.Step(line, Console.Out);
-}
+Scene.Run(Console.In, Console.Out);
 
 public static class Scene
 {
     private static readonly string[] states = { "Idle", "Walk", "ReverseWalk", "JumpUp", "JumpMax", "JumpDown" };
     private static int frame;
+
+    // Runs the scene a line of input at a time, until the input ends or the game quits.
+    public static void Run(TextReader input, TextWriter output)
+    {
+        Build();
+        string line;
+        while (!Application.quitting && (line = input.ReadLine()) != null)
+        {
+            Step(line, output);
+        }
+    }
 
     public static void Build()
     {
@@ -123,6 +129,7 @@ public static class Scene
                 output.WriteLine("no " + words[2] + " on " + words[1]);
                 return;
             }
+            Engine.StartScripts();
             method.Invoke(script, null);
             return;
         }

@@ -435,14 +435,20 @@ namespace UnityEngine
 
         internal static List<T> All<T>() => GameObject.scene.SelectMany(o => o.components).OfType<T>().ToList();
 
-        public static void Frame()
+        // Start, once on each script, before its first frame or anything the player does.
+        public static void StartScripts()
         {
-            List<MonoBehaviour> scripts = All<MonoBehaviour>();
-            foreach (MonoBehaviour script in scripts.Where(s => !s.started))
+            foreach (MonoBehaviour script in All<MonoBehaviour>().Where(s => !s.started))
             {
                 script.started = true;
                 Call(script, "Start");
             }
+        }
+
+        public static void Frame()
+        {
+            StartScripts();
+            List<MonoBehaviour> scripts = All<MonoBehaviour>();
             scripts.ForEach(s => Call(s, "FixedUpdate"));
             PhysicsStep();
             scripts.ForEach(s => Call(s, "Update"));
