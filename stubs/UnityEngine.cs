@@ -144,7 +144,6 @@ namespace UnityEngine
 
     public struct Vector2Int
     {
-        public int x, y;
     }
 
     public record struct Vector3Int(int x, int y, int z);
@@ -298,7 +297,7 @@ namespace UnityEngine
 
     public enum RigidbodyType2D
     {
-        Dynamic, Kinematic, Static
+        Dynamic, Kinematic
     }
 
     public class Rigidbody2D : Component
