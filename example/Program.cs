@@ -171,7 +171,8 @@ public static class Scene
         }
     }
 
-    private static char Cell(ProceduralTiles terrain, int x, int y)
+    // A cell of the dirt map: '.' air, 'D' dirt, 'C' cobblestone.
+    public static char Cell(ProceduralTiles terrain, int x, int y)
     {
         TileBase tile = terrain.dirtTileMap.GetTile(new Vector3Int(x, y, 0));
         return tile == null ? '.' : tile == terrain.dirt ? 'D' : tile == terrain.cobbleStone ? 'C' : '?';

@@ -25,9 +25,9 @@ public class GameTests
 
     private bool Plays(string state) => player.GetComponent<Animator>().currentState == Animator.StringToHash(state);
 
-    // Each column of the dirt map, top cell first: '.' air, 'D' dirt, 'C' cobblestone.
-    private string[] Columns() => Enumerable.Range(0, terrain.width).Select(x => string.Concat(Enumerable.Range(0, terrain.height).Reverse()
-        .Select(y => terrain.dirtTileMap.GetTile(new Vector3Int(x, y, 0))).Select(t => t == null ? '.' : t == terrain.dirt ? 'D' : t == terrain.cobbleStone ? 'C' : '?'))).ToArray();
+    // Each column of the dirt map, top cell first.
+    private string[] Columns() => Enumerable.Range(0, terrain.width)
+        .Select(x => string.Concat(Enumerable.Range(0, terrain.height).Reverse().Select(y => Scene.Cell(terrain, x, y)))).ToArray();
 
     [Fact]
     public void DrawTilemapFillsTheDirtMapLightsItAndDeleteClearsBothMaps()
