@@ -98,7 +98,7 @@ public class ProceduralTiles : MonoBehaviour
         float[] amplitude = new float[width];
         for (int x = 0; x < width; x++)
         {
-            result[x] = Mathf.PerlinNoise((float)x / divisionForContinentalness, seed + 1000);
+            result[x] = Mathf.PerlinNoise(x / divisionForContinentalness, seed + 1000);
             amplitude[x] = minAmplitude + result[x] * maxAmplitude;
         }
         return amplitude;
