@@ -241,8 +241,6 @@ public class ProceduralTiles : MonoBehaviour
         tileMapLightsArray = SetLightMapOnArray(tileMapArray);
         lightValues = GetLightValuesFrom(tileMapLightsArray);
         tileMapArray = SetStoneInTilemap(tileMapArray);
-        texture = new Texture2D(width, height);
-        texture.filterMode = FilterMode.Point;
         texture = LoadATexture2DWith(lightValues);
         texture.Apply();
         foreach(Material mtl in lightShaderMaterials)
